@@ -125,7 +125,7 @@ namespace Belravio.SMath
             SetSeed(19650218);
             // Runs at least N times so every state word is mixed. A seed array longer than N is
             // still read in full.
-            for (int k = Math.Max(N, seedArray.Length) ; k > 0 ; k--) {
+            for (int k = System.Math.Max(N, seedArray.Length) ; k > 0 ; k--) {
                 state[i] = unchecked(
                     (state[i] ^ XorShift(state[i - 1], 30) * 1664525U)
                     + seedArray[j] + (uint)j

@@ -374,7 +374,7 @@ namespace Belravio.SMath
         string MakeIntegerFormat(int p)
         {
             // At least one digit is always shown, so a precision of 0 still gives "0".
-            return new string('0', Math.Max(p, 1));
+            return new string('0', System.Math.Max(p, 1));
         }
 
         /// <summary>
@@ -385,7 +385,7 @@ namespace Belravio.SMath
         {
             // Grouped number with exactly p fractional zeros: p = 2 gives "#,0.00". A negative p
             // is clamped to 0, giving "#,0.", whose lone point is omittable.
-            string fracFormat = ".".PadRight(Math.Max(p, 0) + 1, ZeroChar);
+            string fracFormat = ".".PadRight(System.Math.Max(p, 0) + 1, ZeroChar);
             return "#,0" + fracFormat;
         }
 
@@ -395,7 +395,7 @@ namespace Belravio.SMath
         /// <param name="p">精度。</param>
         string MakeFloatFormat(int p)
         {
-            string fracFormat = ".".PadRight(Math.Max(p, 0) + 1, ZeroChar);
+            string fracFormat = ".".PadRight(System.Math.Max(p, 0) + 1, ZeroChar);
             return "0" + fracFormat;
         }
 
@@ -405,7 +405,7 @@ namespace Belravio.SMath
         /// <param name="p">桁数。</param>
         string MakeVariableFloatFormat(int p)
         {
-            string fracFormat = ".".PadRight(Math.Max(p, 0) + 1, '#');
+            string fracFormat = ".".PadRight(System.Math.Max(p, 0) + 1, '#');
             return "0" + fracFormat;
         }
 
@@ -724,7 +724,7 @@ namespace Belravio.SMath
             int index = -1;
             // Grouping positions are generated only as far left as the pattern's compulsory digits
             // or the value's actual digits reach, whichever is further.
-            int lowerBound = Math.Min(-fs.CompulsoryDigitsBeforePoint, fs.DigitsAfterPoint - rawStringLength);
+            int lowerBound = System.Math.Min(-fs.CompulsoryDigitsBeforePoint, fs.DigitsAfterPoint - rawStringLength);
             int sizeIndex = 0;
             indexes.Push(int.MaxValue);
             // Sizes are used in order and the last one repeats; a 0 size ends grouping, so {3,0}

@@ -44,7 +44,7 @@ namespace Belravio.SScript
 			// Lookup chain for variables: global domain, then built-in domain, then (interactive
 			// only) MathObject. User globals can therefore shadow built-ins without changing them,
 			// and the built-in domain has no prototype of its own until the switch below sets one.
-			ScriptObject builtInVariableDomain = new NormalObject(null);
+			NormalObject builtInVariableDomain = new NormalObject(null);
 			ScriptObject globalVariableDomain = new NormalObject(builtInVariableDomain);
 			BaseExecutionContext context = new BaseExecutionContext(globalVariableDomain, VoidObject.Void, environment);
 			

@@ -37,7 +37,7 @@ namespace Belravio.SScript
 		/// digits, i.e. 18.
 		/// </summary>
 		internal static readonly Rounding InternalRounding
-			= new Rounding(RoundingType.Faithful, PrecisionStandard.FixedRelative, (int)InternalDefaultPrecision);
+			= new Rounding(RoundingType.HalfToEven, PrecisionStandard.DigitCount, (int)InternalDefaultPrecision);
 
 		#endregion
 

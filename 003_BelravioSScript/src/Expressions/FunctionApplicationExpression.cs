@@ -186,7 +186,7 @@ namespace Belravio.SScript.Expressions
 				{
 					// Each step calls toNext on the previous step's result, not on the original
 					// argument object, so the protocol is a chain of iterator objects.
-					argsResult = FunctionCallExpression.EvaluateOperator(argsResult, null, "toNext", context);
+					argsResult = FunctionCallExpression.EvaluateOperator(argsResult, (ScriptObject) null, "toNext", context);
 
 					argsResult = argsResult.GetReferenceValue(context);
 					if (argsResult.Type != ResultType.Normal) return argsResult;

@@ -9,6 +9,8 @@ namespace Belravio.SScript.Objects {
 	using SMath;
 
 	using Resources = Belravio.SScript.Properties.Resources;
+	using Environment = Belravio.SScript.Environment;
+	using Math = System.Math;
 
 	/// <summary>
 	/// Represents a floating-point number.
@@ -67,7 +69,7 @@ namespace Belravio.SScript.Objects {
 		private static readonly char[] FloatCharacteristics = new[] { '.', 'e' };
 
 		private static readonly Rounding RealToIntRounding =
-			new Rounding(RoundingType.HalfAwayFromZero, PrecisionStandard.AfterPoint, 0);
+			new Rounding(RoundingType.HalfUp, PrecisionStandard.Point, 0);
 
 		private readonly BigDecimal value;
 
@@ -205,20 +207,20 @@ namespace Belravio.SScript.Objects {
 
 			internal Rounding ToRounding(int increment) {
 				if (Double.IsPositiveInfinity(this.value))
-					return new Rounding(RoundingType.Round,
-						PrecisionStandard.SignificantFigures, 0);
+					return new Rounding(RoundingType.HalfUp,
+						PrecisionStandard.DigitCount, 0);
 				PrecisionStandard standard;
 				int prec;
 				switch (this.type) {
 					case PrecisionType.Absolute:
-						standard = PrecisionStandard.AfterPoint;
+						standard = PrecisionStandard.Point;
 						// Absolute precision δ maps to |δ| digits after the point, and the
 						// increment adds guard digits. For example, δ = 10 with increment 4 rounds
 						// at 14 digits after the point.
 						prec = checked((int) -this.value - increment);
 						break;
 					case PrecisionType.Relative:
-						standard = PrecisionStandard.SignificantFigures;
+						standard = PrecisionStandard.DigitCount;
 						// Relative precision gives significant figures, and never fewer than one.
 						prec = checked((int)
 							Math.Max(1, this.value + increment));
@@ -1527,7 +1529,7 @@ namespace Belravio.SScript.Objects {
 		}
 
 		internal static readonly Rounding CeilRounding =
-			new Rounding(RoundingType.Ceil, PrecisionStandard.AfterPoint, 0);
+			new Rounding(RoundingType.Ceiling, PrecisionStandard.Point, 0);
 
 		/// <summary>
 		/// Returns the square root of specified number.
@@ -1860,12 +1862,12 @@ namespace Belravio.SScript.Objects {
 		#region Precise computations
 
 		private static Rounding MakeRoundingForExp(int exp) {
-			return new Rounding(RoundingType.HalfToEven, PrecisionStandard.AfterPoint, exp);
+			return new Rounding(RoundingType.HalfToEven, PrecisionStandard.Point, exp);
 		}
 
 		private static Rounding MakeRoundingForPrecision(int precision) {
 			return new Rounding(
-				RoundingType.HalfToEven, PrecisionStandard.SignificantFigures, precision);
+				RoundingType.HalfToEven, PrecisionStandard.DigitCount, precision);
 		}
 
 		/// <summary>
@@ -1967,12 +1969,12 @@ namespace Belravio.SScript.Objects {
 			// becomes 12.5e-2 before the root.
 			if (value.Exponent >> 1 >= exp) {
 				value = BigDecimal.RoundStrict(value,
-					new Rounding(RoundingType.Round, PrecisionStandard.AfterPoint, exp * 2));
+					new Rounding(RoundingType.HalfUp, PrecisionStandard.Point, exp * 2));
 			} else if ((value.Exponent & 1) != 0) {
 				value = new BigDecimal(value.Mantissa * 10u, checked(value.Exponent - 1));
 			}
 			BigInt remainder = default(BigInt);
-			BigInt root = BigInt.Sqrt(value.Mantissa, ref remainder);
+			BigInt root = BigInt.Sqrt(value.Mantissa, out remainder);
 			// Round to nearest
 			if (0u < remainder && root < remainder)
 				root++;
@@ -2000,7 +2002,7 @@ namespace Belravio.SScript.Objects {
 			if ((value.Exponent & 1) != 0)
 				value = new BigDecimal(value.Mantissa * 10u, checked(value.Exponent - 1));
 			BigInt remainder = default(BigInt);
-			BigInt root = BigInt.Sqrt(value.Mantissa, ref remainder);
+			BigInt root = BigInt.Sqrt(value.Mantissa, out remainder);
 			// Only perfect squares give an exact root. Anything else returns null so the caller
 			// falls back to a rounded root.
 			if (remainder != 0u)
@@ -2387,7 +2389,7 @@ namespace Belravio.SScript.Objects {
 					log10Value = BigDecimal.Round(log10Value, rounding);
 					// Splits value into pow10 * ln 10 + remainder. e^value is then e^remainder
 					// with the exponent shifted by pow10, as done below.
-					pow10 = (int) BigDecimal.DivRem(value, log10Value, ref value);
+					pow10 = (int) BigDecimal.DivRem(value, log10Value, out value);
 					exp = Math.Min(negative ? checked(exp + pow10) : checked(exp - pow10), -1);
 					rounding = MakeRoundingForExp(exp);
 					break;
@@ -2397,7 +2399,7 @@ namespace Belravio.SScript.Objects {
 					rounding = MakeRoundingForExp(exp);
 					log10Value = Log10(exp, env);
 					log10Value = BigDecimal.Round(log10Value, rounding);
-					pow10 = (int) BigDecimal.DivRem(value, log10Value, ref value);
+					pow10 = (int) BigDecimal.DivRem(value, log10Value, out value);
 					break;
 				default:
 					throw new Exception();

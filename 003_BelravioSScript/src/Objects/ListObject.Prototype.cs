@@ -253,7 +253,7 @@ namespace Belravio.SScript.Objects
 			
 			// The script index is one-based and rounded up. Values of 0 or less insert at the
 			// front.
-			var r = FunctionCallExpression.EvaluateOperator(new Result(ResultType.Normal, args[0]), null, "Math$ceil", context);
+			var r = FunctionCallExpression.EvaluateOperator(new Result(ResultType.Normal, args[0]), (ScriptObject) null, "Math$ceil", context);
 			r = r.GetReferenceValue(context);
 			if (r.Type != ResultType.Normal)
 				return r;
@@ -407,7 +407,7 @@ namespace Belravio.SScript.Objects
 			if (args.Length >= 2) {
 				// Start index is one-based and rounded up. Values of 0 or less search from the
 				// first item, and values beyond int.MaxValue search nothing.
-				var r = FunctionCallExpression.EvaluateOperator(new Result(ResultType.Normal, args[1]), null, "Math$ceil", context);
+				var r = FunctionCallExpression.EvaluateOperator(new Result(ResultType.Normal, args[1]), (ScriptObject) null, "Math$ceil", context);
 				r = r.GetReferenceValue(context);
 				if (r.Type != ResultType.Normal)
 					return r;
@@ -460,7 +460,7 @@ namespace Belravio.SScript.Objects
 			if (args.Length >= 2) {
 				// Start index is rounded down here, and only lowers the start. A value past the
 				// last item keeps the search at the end.
-				var r = FunctionCallExpression.EvaluateOperator(new Result(ResultType.Normal, args[1]), null, "Math$floor", context);
+				var r = FunctionCallExpression.EvaluateOperator(new Result(ResultType.Normal, args[1]), (ScriptObject) null, "Math$floor", context);
 				r = r.GetReferenceValue(context);
 				if (r.Type != ResultType.Normal)
 					return r;
@@ -480,7 +480,7 @@ namespace Belravio.SScript.Objects
 				if (BooleanObject.ToBoolean((ScriptObject) r.Value))
 					return new Result(ResultType.Normal, IntegerObject.GetInstance(startIndex + 1));
 				else
-					startIndex = Math.Min(startIndex, list.Count) - 1;
+					startIndex = System.Math.Min(startIndex, list.Count) - 1;
 			}
 			
 			return new Result(ResultType.Normal, NaNObject.NaN);

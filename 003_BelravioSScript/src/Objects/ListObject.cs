@@ -341,13 +341,13 @@ namespace Belravio.SScript.Objects
 			if (index < this.array.Count) {
 				// The removal is clamped to the stored entries, because count may reach past both
 				// array.Count and Count.
-				this.array.RemoveRange(index, Math.Min(this.array.Count - index, count));
+				this.array.RemoveRange(index, System.Math.Min(this.array.Count - index, count));
 				this.array.TrimExcess();
 			}
 			// Writes the field directly instead of using the Count setter, because the setter
 			// calls this method when it shrinks the list.
 			if (index < this.count) {
-				this.count -= Math.Min(this.count - index, count);
+				this.count -= System.Math.Min(this.count - index, count);
 				this.countCache = null;
 			}
 		}

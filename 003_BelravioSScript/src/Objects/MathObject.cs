@@ -405,7 +405,7 @@ namespace Belravio.SScript.Objects
                 switch (args.Length)
                 {
                     case 1:
-                        return FunctionCallExpression.EvaluateOperator(new Result(ResultType.Normal, args[0]), null,
+                        return FunctionCallExpression.EvaluateOperator(new Result(ResultType.Normal, args[0]), (ScriptObject) null,
                                                                        InterfacePrefixMath + MemberNameLog, context);
                     case 2:
                         NumberObject numBase = args[0] as NumberObject;
@@ -499,11 +499,11 @@ namespace Belravio.SScript.Objects
             // Guard digits for pi, the same rule as in GetE.
             error += FloatObject.Log10(error) + 4;
             
-            BigDecimal precision = FloatObject.Pi((int)-error, context.BaseContext.Environment);
+            BigDecimal piValue = FloatObject.Pi((int)-error, context.BaseContext.Environment);
             if (y.NormalizedSign < 0)
-                return Operation.Subtract(floatResult, new FloatObject(precision));
+                return Operation.Subtract(floatResult, new FloatObject(piValue));
             else
-                return Operation.Add(floatResult, new FloatObject(precision));
+                return Operation.Add(floatResult, new FloatObject(piValue));
         }
         
         /// <summary>Calculate the inverse of trigonometric function tangent.</summary>
@@ -535,7 +535,7 @@ namespace Belravio.SScript.Objects
                 {
                     case 1:
                         return FunctionCallExpression.EvaluateOperator(new Result(ResultType.Normal, args[0]),
-                                                                       null,
+                                                                       (ScriptObject) null,
                                                                        InterfacePrefixMath + MemberNameAtan, context);
                     case 2:
                         RealObject x = args[0] as RealObject, y = args[1] as RealObject;

@@ -582,7 +582,7 @@ namespace Belravio.SScript.Objects
 		{
 			if(context==null) throw new ArgumentNullException();
 			// A null result from Atan becomes NaN, so a script never receives null.
-			return MathObject.Atan(Re, Im, context) ?? NaNObject.NaN;
+			return (NumberObject) MathObject.Atan(Re, Im, context) ?? NaNObject.NaN;
 		}
 		
 		public
@@ -949,7 +949,7 @@ namespace Belravio.SScript.Objects
 		{
 			// A real's argument is computed through two-argument Atan with zero as the second
 			// value. A null result becomes NaN.
-			return MathObject.Atan(this, IntegerObject.Zero, context) ?? NaNObject.NaN;
+			return (NumberObject) MathObject.Atan(this, IntegerObject.Zero, context) ?? NaNObject.NaN;
 		}
 		
 		public

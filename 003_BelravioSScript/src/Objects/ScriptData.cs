@@ -309,7 +309,7 @@ namespace Belravio.SScript.Objects
 		/// <returns>Result of this execution, whose value is the string representing the current object.</returns>
 		public Result ToString(ExecutionContext context)
 		{
-			return FunctionCallExpression.EvaluateOperator(new Result(ResultType.Normal, this), null, "toString", context);
+			return FunctionCallExpression.EvaluateOperator(new Result(ResultType.Normal, this), (ScriptObject) null, "toString", context);
 		}
 
 		//==========================================
@@ -518,7 +518,7 @@ namespace Belravio.SScript.Objects
 		{
 			// Exactly one argument is required; it is converted with its own toString operator.
 			return args.Length == 1
-			       ? FunctionCallExpression.EvaluateOperator(new Result(ResultType.Normal, args[0]), null, "toString", context)
+			       ? FunctionCallExpression.EvaluateOperator(new Result(ResultType.Normal, args[0]), (ScriptObject) null, "toString", context)
 			       : ErrorObject.ThrowNew(context.BaseContext.NumberOfArgumentsErrorPrototype, Resources.StrErrAsFuncNumOfArgs);
 		}
 		
@@ -551,7 +551,7 @@ namespace Belravio.SScript.Objects
 			if(context == null)
 				throw new ArgumentNullException("context");
 
-			Result rs = FunctionCallExpression.EvaluateOperator(new Result(ResultType.Normal, obj), null, "toString", context);
+			Result rs = FunctionCallExpression.EvaluateOperator(new Result(ResultType.Normal, obj), (ScriptObject) null, "toString", context);
 			// If the script toString fails or yields no object, the host ToString of the object is
 			// used.
 			if(rs.Type != ResultType.Normal || (rs.Value is ScriptObject) == false)

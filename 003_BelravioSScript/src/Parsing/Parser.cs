@@ -329,7 +329,7 @@ namespace Belravio.SScript.Parsing
 		/// <param name="length">An index increment.</param>
 		private void Skip(int length)
 		{
-			index = Math.Min(index + length, source.Length);
+			index = System.Math.Min(index + length, source.Length);
 			ParseD();
 		}
 		/// <summary>
