@@ -129,7 +129,7 @@ namespace Belravio.SCalcC {
 			parser.Error += parser_Error;
 
 			try {
-				env = new Environment(ExecutionType.Development,
+				env = new Environment(ExecutionType.Interactive,
 					new BaseExecutionContextBuilder(), CheckExecutionCondition);
 			} catch (ScriptAbortedException) {
 				// The environment is built with the abort check in place. If construction is
@@ -211,9 +211,9 @@ namespace Belravio.SCalcC {
 								case ResultType.Return:
 									messageFormat = Properties.Resources.MainResultRtnFmt;
 									break;
-								// An aborted result returns from the loop and so ends the
+								// @exit and @quit return from the loop and so end the
 								// interactive session.
-								case ResultType.Aborted:
+								case ResultType.Exit:
 									return;
 								default:
 									throw new Exception(string.Format(
