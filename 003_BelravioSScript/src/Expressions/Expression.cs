@@ -321,7 +321,7 @@ namespace Belravio.SScript.Expressions
 				return new Result(ResultType.Normal, this.obj);
 			Result rs = this.@base.Evaluate(context);
 			Debug.Assert(rs.Type != ResultType.Normal);
-			Debug.Assert(rs.Value is ErrorObject);
+			Debug.Assert(rs.Value is ScriptObject);
 			return rs;
 		}
 

@@ -469,5 +469,11 @@ namespace Belravio.SScript.Objects
             this.target = target;
             this.function = function;
         }
+
+        /// <summary>Calls the bound function with the bound target as this.</summary>
+        public override Result CallAsFunction(ExecutionContext context, ScriptObject thisValue, params ScriptObject[] arguments)
+        {
+            return this.function.CallAsFunction(context, this.target, arguments);
+        }
     }
 }

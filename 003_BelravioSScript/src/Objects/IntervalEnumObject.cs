@@ -108,6 +108,19 @@ namespace Belravio.SScript.Objects
 				return context.BaseContext.FunctionPrototype;
 			}
 
+			/// <summary>Moves the enumerator given as this up by one; false once past the goal.</summary>
+			public override Result CallAsFunction(ExecutionContext context, ScriptObject thisValue, params ScriptObject[] arguments)
+			{
+				var e = thisValue as IntervalEnumObject;
+				if (e == null)
+					return ErrorObject.ThrowNew(context.BaseContext.TypeErrorPrototype);
+				var next = e.Current.Successor;
+				if ((object)this.goal != null && next.Value > this.goal)
+					return new Result(ResultType.Normal, BooleanObject.False);
+				e.Current = next;
+				return new Result(ResultType.Normal, e);
+			}
+
 			public override string ToString()
 			{
 				// A null goal is formatted as "inf" in place of a number.
@@ -130,6 +143,19 @@ namespace Belravio.SScript.Objects
 			public override ScriptObject GetPrototype(ExecutionContext context)
 			{
 				return context.BaseContext.FunctionPrototype;
+			}
+
+			/// <summary>Moves the enumerator given as this down by one; false once past the goal.</summary>
+			public override Result CallAsFunction(ExecutionContext context, ScriptObject thisValue, params ScriptObject[] arguments)
+			{
+				var e = thisValue as IntervalEnumObject;
+				if (e == null)
+					return ErrorObject.ThrowNew(context.BaseContext.TypeErrorPrototype);
+				var next = e.Current.Predecessor;
+				if ((object)this.goal != null && next.Value < this.goal)
+					return new Result(ResultType.Normal, BooleanObject.False);
+				e.Current = next;
+				return new Result(ResultType.Normal, e);
 			}
 
 			public override string ToString()

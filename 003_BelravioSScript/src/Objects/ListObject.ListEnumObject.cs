@@ -154,6 +154,14 @@ namespace Belravio.SScript.Objects
 			}
 			
 			/// <summary>
+			/// Called as toNext: proceeds to the next element and returns this enumerator, or
+			/// false after the last element.
+			/// </summary>
+			public override Result CallAsFunction(ExecutionContext context, ScriptObject thisValue, params ScriptObject[] arguments) {
+				return new Result(ResultType.Normal, this.MoveNext() ? (ScriptObject) this : BooleanObject.False);
+			}
+			
+			/// <summary>
 			/// Reset this enumerator.
 			/// </summary>
 			public void Reset() {

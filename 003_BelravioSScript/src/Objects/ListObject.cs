@@ -181,6 +181,30 @@ namespace Belravio.SScript.Objects
 			}
 		}
 		
+		/// <summary>
+		/// Gets a reference to the element at a one-based integer index, or to the sub-list
+		/// within an interval of indexes.
+		/// </summary>
+		public override Result CallAsFunction(ExecutionContext context, ScriptObject thisValue, params ScriptObject[] arguments) {
+			if (arguments.Length != 1)
+				return ErrorObject.ThrowNew(context.BaseContext.NumberOfArgumentsErrorPrototype, rp.ListErrAsFuncNumOfArgs);
+			var index = arguments[0];
+			if (index is IntegerObject)
+				return new Result(ResultType.Normal, new ListElementReference(this, NormalizeIndex(((IntegerObject) index).Value)));
+			if (index is RealObject)
+				return new Result(ResultType.Normal, new ListElementReference(this, ListElementReference.NonIntegralIndex));
+			if (context.BaseContext.IntervalPrototype.IsQuasiPrototypeOf(index, context)) {
+				var min = context.BaseContext.IntervalMinFunction.CallAsFunction(context, index);
+				if (min.Type != ResultType.Normal) return min;
+				var max = context.BaseContext.IntervalMaxFunction.CallAsFunction(context, index);
+				if (max.Type != ResultType.Normal) return max;
+				var range = IntervalObject.MakeInterval((ScriptObject) min.Value, (ScriptObject) max.Value);
+				if (range != null)
+					return new Result(ResultType.Normal, new ListRangeReference(this, NormalizeIndex(range.Value)));
+			}
+			return ErrorObject.ThrowNew(context.BaseContext.TypeErrorPrototype, rp.ListErrIndexType);
+		}
+		
 		#endregion
 		
 		

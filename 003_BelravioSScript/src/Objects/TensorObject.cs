@@ -120,6 +120,22 @@ namespace Belravio.SScript.Objects
             get { return true; }
         }
 
+        /// <summary>一次元ごとに 1 から始まる整数の添え字で指定する要素への参照を返します。</summary>
+        public sealed override Result CallAsFunction(ExecutionContext context, ScriptObject thisValue, params ScriptObject[] arguments)
+        {
+            if (arguments.Length != this.Rank)
+                return ErrorObject.ThrowNew(context.BaseContext.NumberOfArgumentsErrorPrototype, Resources.TensorErrIndicesRank);
+            var indices = new int[arguments.Length];
+            for (int i = 0; i < indices.Length; i++)
+            {
+                var index = arguments[i] as IntegerObject;
+                if (index == null)
+                    return ErrorObject.ThrowNew(context.BaseContext.TypeErrorPrototype, Resources.TensorErrIndicesType);
+                indices[i] = NormalizeIndex(index.Value);
+            }
+            return new Result(ResultType.Normal, this.MakeReference(indices));
+        }
+
         #endregion
 
         #region コンストラクタ

@@ -1794,6 +1794,8 @@ namespace Belravio.SScript.Parsing
 			else
 			{
 				l = ParseAddition();
+				if (l == null)
+					return null;
 				start = index;
 
 				// After a left bound, '<' marks an exclusive lower end and "<=" (or nothing) an
