@@ -139,9 +139,9 @@ namespace Belravio.SCalc
 				// the new one.
 				execCanceled = false;
 				// A history entry carries its parsed commands, so picking it reuses them instead
-				// of parsing the text again.
+				// of parsing the text again. Text typed over a selected entry is parsed anew.
 				var item = (HistoryItem) inputBox.SelectedItem;
-				if (item != null)
+				if (item != null && item.Source == inputBoxText)
 					scriptThread.BeginExecute(item.Source, item.Commands);
 				else
 					scriptThread.BeginExecute(inputBoxText);
@@ -265,8 +265,8 @@ namespace Belravio.SCalc
 				// Stops at the first value that fails to convert and returns its error object;
 				// nothing is printed in that case.
 				Result s = o.ToString(args.ExecutionContext);
-				if (s.Type == ResultType.Success) {
-					sb.Append((string) s.Value);
+				if (s.Type == ResultType.Normal) {
+					sb.Append(s.Value);
 				} else {
 					return (ScriptObject) s.Value;
 				}
