@@ -1,9 +1,25 @@
+using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace Belravio.Tests
 {
     public class ResourceTests
     {
+        [Fact]
+        public void EveryKeyOfEveryPartHasItsText()
+        {
+            var classes = new[] {
+                typeof(Belravio.SMath.Base).Assembly.GetType("Belravio.SMath.Properties.Resources"),
+                typeof(Belravio.SScript.Environment).Assembly.GetType("Belravio.SScript.Properties.Resources"),
+                typeof(Belravio.SCalcC.ConsoleKeyPressEventArgs).Assembly.GetType("Belravio.SCalcC.Properties.Resources"),
+                typeof(Belravio.SCalc.MainForm).Assembly.GetType("Belravio.SCalc.Properties.Resources"),
+            };
+            foreach (var c in classes)
+                foreach (var p in c.GetProperties(BindingFlags.Static | BindingFlags.NonPublic).Where(p => p.PropertyType == typeof(string)))
+                    Assert.False(string.IsNullOrEmpty((string) p.GetValue(null)), c.FullName + "." + p.Name);
+        }
+
         [Fact]
         public void SyntaxErrorMessageHasItsPlaceholderFilled()
         {
