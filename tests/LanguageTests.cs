@@ -1,5 +1,4 @@
 using System.IO;
-using Belravio.SScript.Parsing;
 using Xunit;
 
 namespace Belravio.Tests
@@ -13,11 +12,8 @@ namespace Belravio.Tests
         {
             var source = File.ReadAllText(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory,
                 "../../../../003_BelravioSScript/src/Properties/BecInit.sscript"));
-            var parser = new Parser();
-            var errors = 0;
-            parser.Error += (p, e) => errors++;
-            Assert.NotNull(parser.ParseStatementCode(source));
-            Assert.Equal(0, errors);
+            Assert.NotNull(s.Parser.ParseStatementCode(source));
+            Assert.Empty(s.SyntaxErrors);
         }
 
         [Fact]
