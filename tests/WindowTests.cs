@@ -18,16 +18,26 @@ namespace Belravio.Tests
         public Window()
         {
             var shown = new ManualResetEvent(false);
+            Exception failure = null;
             ui = new Thread(() =>
             {
-                Form = new MainForm();
-                Form.Shown += (s, e) => shown.Set();
-                Application.Run(Form);
+                try
+                {
+                    Form = new MainForm();
+                    Form.Shown += (s, e) => shown.Set();
+                    Application.Run(Form);
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                    shown.Set();
+                }
             });
             ui.SetApartmentState(ApartmentState.STA);
             ui.IsBackground = true;
             ui.Start();
             Assert.True(shown.WaitOne(30000));
+            Assert.Null(failure);
         }
 
         internal static T Field<T>(object o, string name) =>
@@ -37,20 +47,22 @@ namespace Belravio.Tests
 
         internal void Post(Action a) => Form.BeginInvoke(a);
 
-        internal static T WaitFor<T>(Func<T> f) where T : class
+        internal static T WaitFor<T>(Func<T> f, [System.Runtime.CompilerServices.CallerLineNumber] int line = 0) where T : class
         {
             var watch = Stopwatch.StartNew();
             T r;
             while ((r = f()) == null)
             {
-                Assert.True(watch.ElapsedMilliseconds < 30000, "timed out");
+                Assert.True(watch.ElapsedMilliseconds < 30000, "timed out at line " + line);
                 Thread.Sleep(50);
             }
             return r;
         }
 
+        /// <summary>Waits until a form of this type is shown: a button of a form not yet visible
+        /// ignores PerformClick.</summary>
         internal TForm OpenForm<TForm>() where TForm : Form =>
-            WaitFor(() => On(() => Application.OpenForms.OfType<TForm>().FirstOrDefault()));
+            WaitFor(() => On(() => Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.Visible)));
 
         internal string Output => On(() => Field<TextBox>(Form, "outputBox").Text);
 
@@ -131,6 +143,8 @@ namespace Belravio.Tests
                 .FirstOrDefault(f => f.Text == "エラー")));
             Assert.True(w.On(() => dialog.Visible));
             w.On(() => { box.Close(); return 0; });
+            // The refused close is over once the box is gone and the dialog's result is reset.
+            Window.WaitFor(() => w.On(() => box.Visible || dialog.DialogResult != DialogResult.None) ? null : "");
             w.Post(() => { text.Text = "30"; Window.Field<Button>(dialog, "okButton").PerformClick(); });
             Window.WaitFor(() => w.On(() => dialog.Visible) ? null : "");
             Assert.Matches(@"= 30\.0+\n$", w.Run("@prec;"));
