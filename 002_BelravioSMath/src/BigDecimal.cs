@@ -864,17 +864,17 @@ namespace Belravio.SMath {
                 }
                 else {
                     // Under Point, an operand that lies wholly below the rounding position by more
-                    // than one digit is replaced by ±1 two places below the larger exponent. That
+                    // than one digit is replaced by ±1 two places below that position. That
                     // keeps its sign for the rounding decision without scaling its full mantissa.
                     if (v1.exp > v2.exp) {
                         int exp = System.Math.Min(v1.exp, r.Precision);
                         if (exp > checked(v2.exp + v2.DigitCountUpperBound + 1))
-                            v2 = new BigDecimal(v1.exp - 2, v2.IsNegative ? BigInt.MinusOne : BigInt.One);
+                            v2 = new BigDecimal(exp - 2, v2.IsNegative ? BigInt.MinusOne : BigInt.One);
                     }
                     else {
                         int exp = System.Math.Min(v2.exp, r.Precision);
                         if (exp > checked(v1.exp + v1.DigitCountUpperBound + 1))
-                            v1 = new BigDecimal(v2.exp - 2, v1.IsNegative ? BigInt.MinusOne : BigInt.One);
+                            v1 = new BigDecimal(exp - 2, v1.IsNegative ? BigInt.MinusOne : BigInt.One);
                     }
                 }
                 // Both mantissas must share one exponent before they are added.
