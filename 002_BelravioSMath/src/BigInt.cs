@@ -2387,8 +2387,8 @@ namespace Belravio.SMath
             // than maxBitLength bits, and the top word can be zero.
             if (bitCount != 0)
                 mag[mag.Length - 1] &= (1u << bitCount) - 1;
-            // The random magnitude is not trimmed, so a zero top word stays in the array.
-            return new BigInt(false, mag);
+            // The random magnitude is trimmed, so a zero top word is dropped.
+            return new BigInt(false, Trim(mag));
         }
         /// <exception cref="ArgumentNullException"><c>rand</c> is null.</exception>
         /// <exception cref="ArgumentNullException"><c>max</c> is null.</exception>
@@ -2439,8 +2439,8 @@ namespace Belravio.SMath
 
             } while (Compare(ret, max.mag) >= 0);
 
-            // The result may have a zero top word. It is passed on without trimming.
-            return new BigInt(false, ret);
+            // The result may have a zero top word, which trimming removes.
+            return new BigInt(false, Trim(ret));
         }
 
         //*************************************************************************
@@ -2685,7 +2685,7 @@ namespace Belravio.SMath
                 // Add writes in place and returns a new array only when a carry extends the
                 // quotient.
                 quot = Add(quot, 1u, quot);
-                rem = Subtract(v2.mag, rem, New(v2.mag));
+                rem = Subtract(v2.mag, Trim(rem), New(v2.mag));
             }
             rem = Trim(rem);
             remainder = (rem.Length == 0 ? Zero : new BigInt(v2.neg, rem));
@@ -3618,7 +3618,7 @@ namespace Belravio.SMath
                 // Masking only the low word can zero it, but the higher words are unchanged, so an
                 // array longer than one word stays trimmed. A one-word value becomes zero here
                 // when the mask clears every bit.
-                return new BigInt(false, mag);
+                return new BigInt(false, Trim(mag));
             }
         }
         /// <exception cref="NullReferenceException"><c>v2</c> is null.</exception>
@@ -3742,6 +3742,8 @@ namespace Belravio.SMath
                     v2b = v2.neg ? Negate(v2.mag, New(v2.mag)) : v2.mag,
                     ret2 = Xor(v1b, v2b, v2.neg, New(v1b));
             bool retneg = v1.neg ^ v2.neg;
+            if (retneg)
+                ret2 = NormalizeNegativeArray(ret2);
             uint[] ret1 = Trim(retneg ?
                     Negate(ret2, New(ret2)) : ret2);
             return new BigInt(retneg, ret1);
@@ -3773,7 +3775,7 @@ namespace Belravio.SMath
                 return new BigInt(true, Trim(Negate(mag, mag)));
             }
             mag[0] ^= v2;
-            return new BigInt(false, mag);
+            return new BigInt(false, Trim(mag));
         }
         /// <exception cref="NullReferenceException"><c>v2</c> is null.</exception>
         [CLSCompliant(false)]
