@@ -238,6 +238,7 @@ bool ParseLeader() { unchecked {
 			if (isPositive || isNegative)
 				return false;
 			isPositive = true;
+			i += nfi.PositiveSign.Length - 1;
 			continue;
 		}
 
@@ -245,6 +246,7 @@ bool ParseLeader() { unchecked {
 			if (isPositive || isNegative)
 				return false;
 			isNegative = true;
+			i += nfi.NegativeSign.Length - 1;
 			continue;
 		}
 
@@ -259,6 +261,7 @@ bool ParseLeader() { unchecked {
 			if (isCurrency)
 				return false;
 			isCurrency = true;
+			i += nfi.CurrencySymbol.Length - 1;
 			continue;
 		}
 
@@ -290,17 +293,19 @@ bool ParseTrailer() { unchecked {
 		if (trailingWhite && Array.IndexOf(White, src[i]) >= 0)
 			continue;
 
-		if (allowSign && Matches(src, i, nfi.PositiveSign)) {
+		if (allowSign && Matches(src, i - nfi.PositiveSign.Length + 1, nfi.PositiveSign)) {
 			if (isPositive || isNegative)
 				return false;
 			isPositive = true;
+			i -= nfi.PositiveSign.Length - 1;
 			continue;
 		}
 
-		if (allowSign && Matches(src, i, nfi.NegativeSign)) {
+		if (allowSign && Matches(src, i - nfi.NegativeSign.Length + 1, nfi.NegativeSign)) {
 			if (isPositive || isNegative)
 				return false;
 			isNegative = true;
+			i -= nfi.NegativeSign.Length - 1;
 			continue;
 		}
 
@@ -311,10 +316,11 @@ bool ParseTrailer() { unchecked {
 			continue;
 		}
 
-		if (allowCurrencySymbol && Matches(src, i, nfi.CurrencySymbol)) {
+		if (allowCurrencySymbol && Matches(src, i - nfi.CurrencySymbol.Length + 1, nfi.CurrencySymbol)) {
 			if (isCurrency)
 				return false;
 			isCurrency = true;
+			i -= nfi.CurrencySymbol.Length - 1;
 			continue;
 		}
 
@@ -329,9 +335,9 @@ bool ParseTrailer() { unchecked {
 /// <summary>Checks whether <c>substring</c> matches the part of <c>s</c> that the first
 ///          character is <c>index</c>.</summary>
 bool Matches(string s, int index, string substring) {
-	// Only a match starting exactly at index counts, because the search window is a single start
-	// position.
-	return s.IndexOf(substring, index, 1) >= 0;
+	// Only a match starting exactly at index counts.
+	return index >= 0 && substring.Length > 0 && index + substring.Length <= s.Length
+		&& string.CompareOrdinal(s, index, substring, 0, substring.Length) == 0;
 }
 
 
