@@ -141,6 +141,7 @@ namespace Belravio.SMath
 
             this.radix = 10;
             this.isUpper = false;
+            this.isCurrency = false;
 
             this.result = new StringBuilder();
         }
@@ -308,8 +309,8 @@ namespace Belravio.SMath
                         // only by the negative form.
                         this.format = string.Format(positive, num, positiveSign, curr) + ";"
                             + string.Format(negative, num, negativeSign, curr);
-                        // Set only here and not cleared by Reset or Clear, so once a 'c' format
-                        // has run on this instance later calls keep using the currency separators.
+                        // Set only here and cleared by Reset, so only a 'c' format uses the
+                        // currency separators.
                         this.isCurrency = true;
                     }
                     break;
