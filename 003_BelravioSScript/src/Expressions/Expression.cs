@@ -225,7 +225,7 @@ namespace Belravio.SScript.Expressions
 		public override string ToString()
 		{
 			T o = this.Object;
-			return o.ToString();
+			return o == null ? string.Empty : o.ToString();
 		}
 	}
 
