@@ -2446,8 +2446,8 @@ namespace Belravio.SScript.Objects {
 					throw new Exception();
 			}
 			// Guard digits grow with the number of target digits, plus three. For example, exp =
-			// -50 becomes -50 + 2 + 3 = -45.
-			exp = checked(exp + Log10(-exp) + 3);
+			// -50 becomes -50 - 2 - 3 = -55.
+			exp = checked(exp - Log10(-exp) - 3);
 			return ExpMinus1(value, Math.Min(-1, exp), env);
 		}
 
@@ -2667,9 +2667,8 @@ namespace Belravio.SScript.Objects {
 							result = null;
 							return 1;
 						}
-						// Compare results are only checked against ±1, so this only moves the
-						// value when Operation.Compare returns a magnitude above 1.
-						if (comparison > 1)
+						// A reduced value beyond ±π/2 is moved back by π into (-π/2, π/2].
+						if (comparison > 0)
 							reduced -= pi;
 					} else {
 						int comparison = Operation.Compare(
@@ -2678,7 +2677,7 @@ namespace Belravio.SScript.Objects {
 							result = null;
 							return -1;
 						}
-						if (comparison < -1)
+						if (comparison < 0)
 							reduced += pi;
 					}
 					if (reduced.Abs() <= quarterPi) {
