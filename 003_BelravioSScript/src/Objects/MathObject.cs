@@ -561,6 +561,9 @@ namespace Belravio.SScript.Objects
                                     // which goes to the x != 0 path.
                                     RealObject result
                                         = Atan((RealObject)signX.SignObject, IntegerObject.Zero, context);
+                                    // A negative y takes the lower half-plane, so the angle is negated.
+                                    if (y.NormalizedSign < 0)
+                                        result = result.Negate();
                                     return new Result(ResultType.Normal, result);
                                 }
                                 else if (signY != null)
