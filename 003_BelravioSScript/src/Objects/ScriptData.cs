@@ -345,6 +345,8 @@ namespace Belravio.SScript.Objects
 			else
 			{
 				ScriptObject prototype = args[0];
+				if(prototype != null && (prototype == tn || tn.IsQuasiPrototypeOf(prototype, context)))
+					return ErrorObject.ThrowNew(context.BaseContext.TypeErrorPrototype);
 				tn.Prototype = prototype;
 				return new Result(ResultType.Normal, prototype);
 			}
