@@ -1978,7 +1978,9 @@ namespace Belravio.SScript
 						return pow;
 					}
 					else if(!exp.De.IsEven) {
-						return Power(@base.Abs(), exp, context).Negate();
+						var pow = Power(@base.Abs(), exp, context);
+						if(!exp.Nu.IsEven) return pow.Negate();
+						return pow;
 					}
 					return null;
 			}
@@ -2381,8 +2383,8 @@ namespace Belravio.SScript
 
 		/// <summary>
 		/// (-inf)^v: an odd integer gives -inf, an even one gives +inf, a negative exponent gives 0
-		/// and zero gives NaN. Fractions with an odd denominator behave like odd powers, those with
-		/// an even denominator give NaN, and inexact floats give NaN.
+		/// and zero gives NaN. Fractions with an odd denominator take the parity of their numerator,
+		/// those with an even denominator give NaN, and inexact floats give NaN.
 		/// </summary>
 		internal static NumberObject NegativeInfinityToPower(RealObject v)
 		{
@@ -2405,7 +2407,9 @@ namespace Belravio.SScript
 					return NaNObject.NaN;
 				switch(vRational.InternalSign) {
 					case 1:
-						return SignedInfinityObject.NegativeInfinity;
+						if(!vRational.Nu.Value.IsEven)
+							return SignedInfinityObject.NegativeInfinity;
+						return SignedInfinityObject.PositiveInfinity;
 					case -1:
 						return IntegerObject.Zero;
 					default: return NaNObject.NaN;
@@ -2416,6 +2420,8 @@ namespace Belravio.SScript
 				if(!double.IsPositiveInfinity(vFloat.AbsolutePrecision))
 					return NaNObject.NaN;
 				var value = BigDecimal.TrimTrailingZeros(vFloat.Value);
+				if(value.Exponent >= 0 && vFloat.InternalSign <= 0)
+					return vFloat.InternalSign < 0 ? (NumberObject)IntegerObject.Zero : NaNObject.NaN;
 				if(value.Exponent > 0)
 					return SignedInfinityObject.PositiveInfinity;
 				if(value.Exponent == 0)
