@@ -275,7 +275,7 @@ namespace Belravio.SScript.Parsing
 		// production: end-of-statement
 		private bool ParseEOS() => MatchAndSkip(";") || Matches("}") || ParseEOC();
 
-		private int identifierCacheIndex, keywordCacheIndex;
+		private int identifierCacheIndex, keywordCacheIndex, identifierCacheLength;
 		private string identifierCache, keywordCache;
 
 		/// <summary>
@@ -388,7 +388,7 @@ namespace Belravio.SScript.Parsing
 				target = identifierCache;
 				if (target != null)
 				{
-					Skip(target.Length);
+					Skip(identifierCacheLength);
 					return target;
 				}
 			}
@@ -427,6 +427,7 @@ namespace Belravio.SScript.Parsing
 			{
 				this.identifierCacheIndex = index;
 				this.identifierCache = target;
+				this.identifierCacheLength = m.Length;
 			}
 
 			// The full match is always consumed, even on failure, so that callers see progress and
