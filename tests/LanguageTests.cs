@@ -101,5 +101,33 @@ namespace Belravio.Tests
         {
             Assert.StartsWith("syntax: 1: 値が必要です。", s.Eval("+~2;"));
         }
+
+        [Fact]
+        public void PowersOfNegativeBasesTakeTheNumeratorsParity()
+        {
+            Assert.Equal("1.587401051968199", s.Eval("(-2)^(2/3);"));
+            Assert.Equal("+∞", s.Eval("(-@inf)^(2/3);"));
+            Assert.Equal("0", s.Eval("(-@inf)^(-2.0x);"));
+            Assert.Equal("NaN", s.Eval("(-@inf)^(0.0x);"));
+        }
+
+        [Fact]
+        public void TangentAndArcTangentNearTheirLimits()
+        {
+            Assert.Equal("-2.653589793244691e-006", s.Eval("tan[3.14159x];"));
+            Assert.EndsWith("e-051", s.Eval("tan[3.14159265358979323846264338327950288419716939937510x];"));
+            Assert.Equal("-3.141592653589793", s.Eval("Math.atan[-@inf, -1];"));
+            Assert.Equal("3.141592653589793", s.Eval("arg[-@inf];"));
+            Assert.Equal("0", s.Eval("arg[@inf];"));
+        }
+
+        [Fact]
+        public void PrototypeCycleIsRefused()
+        {
+            s.Run("o = Object[]; p = Object[]; p.$prototype = o;");
+            Assert.StartsWith("Error", s.Eval("o.$prototype = o;"));
+            Assert.StartsWith("Error", s.Eval("o.$prototype = p;"));
+            Assert.Contains("プロパティ x は存在しません。", s.Eval("p.x;"));
+        }
     }
 }

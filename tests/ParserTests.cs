@@ -12,5 +12,11 @@ namespace Belravio.Tests
             Assert.NotNull(code);
             Assert.Empty(s.SyntaxErrors);
         }
+
+        [Fact]
+        public void EscapedIdentifierReadAgainAfterBacktracking()
+        {
+            Assert.Equal("11", new Script().Eval("bc = 10; @var a = b\\[63] + 1; a;"));
+        }
     }
 }

@@ -17,6 +17,10 @@ namespace Belravio.Tests
             Assert.Equal("8", q.ToString());
             Assert.Equal("9000000000900000000090", rem.ToString());
             Assert.Equal("255", BigInt.Parse("ff", Base.Hexadecimal).ToString());
+            q = BigInt.DivMod(BigInt.Parse("-79228162514264337593543950341"), BigInt.Parse("4294967299"), out rem);
+            Assert.Equal("-18446744060824649737 22", q + " " + rem);
+            Assert.Equal(BigInt.Zero, new BigInt(5) & -8);
+            Assert.Equal("-4294967296", (BigInt.MinusOne ^ new BigInt(0xFFFFFFFFL)).ToString());
         }
 
         [Fact]
@@ -35,6 +39,8 @@ namespace Belravio.Tests
             Assert.Equal("2.34", BigDecimal.Round(v, new Rounding(RoundingType.HalfToEven, PrecisionStandard.Point, -2)).ToString(CultureInfo.InvariantCulture));
             Assert.Equal("3", BigDecimal.Round(v, new Rounding(RoundingType.Ceiling, PrecisionStandard.Point, 0)).ToString(CultureInfo.InvariantCulture));
             Assert.Equal("2.3", BigDecimal.Round(v, new Rounding(RoundingType.Down, PrecisionStandard.DigitCount, 2)).ToString(CultureInfo.InvariantCulture));
+            Assert.Equal("100000", BigDecimal.Add(BigDecimal.Parse("1e5", CultureInfo.InvariantCulture), BigDecimal.Parse("0.001", CultureInfo.InvariantCulture),
+                new Rounding(RoundingType.HalfUp, PrecisionStandard.Point, 0)).ToString(CultureInfo.InvariantCulture));
         }
 
         [Fact]
