@@ -11,7 +11,7 @@ namespace Belravio.Tests
         public void StartUpScriptParsesWithoutSyntaxError()
         {
             var source = File.ReadAllText(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory,
-                "../../../../003_BelravioSScript/src/Properties/BecInit.sscript"));
+                "../../../../Belravio.SScript/src/Properties/BecInit.sscript"));
             Assert.NotNull(s.Parser.ParseStatementCode(source));
             Assert.Empty(s.SyntaxErrors);
         }
