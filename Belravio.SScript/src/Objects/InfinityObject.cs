@@ -256,7 +256,7 @@ namespace Belravio.SScript.Objects {
 
 			#endregion
 
-			// arg(±∞) is taken as atan2(sign, 0), which gives ±π/2.
+			// arg(±∞) is taken as atan2(sign, 0), which gives 0 for +∞ and π for -∞.
 			NumberObject ret = MathObject.Atan((RealObject)SignObject, IntegerObject.Zero, context);
 			if (ret == null)
 				ret = NaNObject.NaN;
