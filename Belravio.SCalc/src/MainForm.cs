@@ -190,9 +190,9 @@ namespace Belravio.SCalc
 		{
 			if (precisionDialog == null)
 				precisionDialog = new PrecisionDialog();
-			precisionDialog.DefaultPrecision = ((ExecutionContext) scriptThread.Environment.BaseExecutionContext).DefaultPrecision;
+			precisionDialog.DefaultPrecision = scriptThread.Environment.BaseExecutionContext.DefaultPrecision;
 			if (precisionDialog.ShowDialog(this) == DialogResult.OK)
-				((ExecutionContext) scriptThread.Environment.BaseExecutionContext).DefaultPrecision = precisionDialog.DefaultPrecision;
+				scriptThread.Environment.BaseExecutionContext.DefaultPrecision = precisionDialog.DefaultPrecision;
 		}
 		
 		#endregion
