@@ -1972,12 +1972,7 @@ namespace Belravio.SScript
 				case -1:
 					// A negative float base is allowed only with an odd denominator, so the root
 					// stays real. The numerator's parity then decides the sign.
-					if(exp.De == 1) {
-						var pow = Power(@base.Abs(), exp, context);
-						if(!exp.Nu.IsEven) return pow.Negate();
-						return pow;
-					}
-					else if(!exp.De.IsEven) {
+					if(!exp.De.IsEven) {
 						var pow = Power(@base.Abs(), exp, context);
 						if(!exp.Nu.IsEven) return pow.Negate();
 						return pow;
@@ -2407,9 +2402,7 @@ namespace Belravio.SScript
 					return NaNObject.NaN;
 				switch(vRational.InternalSign) {
 					case 1:
-						if(!vRational.Nu.Value.IsEven)
-							return SignedInfinityObject.NegativeInfinity;
-						return SignedInfinityObject.PositiveInfinity;
+						return NegativeInfinityToPower(vRational.Nu);
 					case -1:
 						return IntegerObject.Zero;
 					default: return NaNObject.NaN;
