@@ -1,4 +1,5 @@
 using System.IO;
+using Belravio.SScript.Objects;
 using Xunit;
 
 namespace Belravio.Tests
@@ -60,6 +61,12 @@ namespace Belravio.Tests
             Assert.Equal("4", s.Eval("l.lastIndexOf[6];"));
             Assert.Equal("void", s.Eval("l.find[@[x] { @return x > 9; }];"));
             Assert.Equal("false", s.Eval("l.contains[9];"));
+            Assert.Equal("L{1, void, 9, void, void}", s.Eval("n = List.of[1]; n.count = 4; n.insert[3, 9];"));
+            Assert.Equal(3, new ListObject(null) { Count = 5 }.IndexOf(null, 3));
+            s.Run("t = {1, 2, 3; 4, 5, 6};");
+            Assert.Contains("読み取り専用のリストは変更できません。", s.Eval("t.dims.reverse[];"));
+            Assert.Contains("読み取り専用のリストは変更できません。", s.Eval("t.dims.pop[];"));
+            Assert.Equal("L{2, 3}", s.Eval("t.dims;"));
         }
 
         [Fact]

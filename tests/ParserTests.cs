@@ -11,6 +11,7 @@ namespace Belravio.Tests
             var code = s.Parser.ParseStatementCode("x = 0x1F + 0b101; f = @[a] { @return a * 2; }; @if x > 3: x = 1; @else: x = 2;");
             Assert.NotNull(code);
             Assert.Empty(s.SyntaxErrors);
+            Assert.Equal("\"a\\\\nb\\\"\"", s.Parser.ParseExpression("@\"a\\nb\"\"\"").ToString());
         }
 
         [Fact]

@@ -167,10 +167,10 @@ namespace Belravio.SScript.Expressions
 
         #region 文字列のエスケープ
         /// <summary>
-        /// The pattern matches every control character and the double quote. Other characters are
-        /// left unchanged.
+        /// The pattern matches every control character, the double quote and the backslash. Other
+        /// characters are left unchanged.
         /// </summary>
-        static readonly Regex escapeRegex = new Regex(@"\p{Cc}|""",
+        static readonly Regex escapeRegex = new Regex(@"\p{Cc}|""|\\",
                 RegexOptions.CultureInvariant);
         internal static string Escape(string str)
         {
@@ -196,6 +196,8 @@ namespace Belravio.SScript.Expressions
                         return @"\v";
                     case '\"':
                         return "\\\"";
+                    case '\\':
+                        return @"\\";
                     default:
                         return String.Format(@"\u{0:X4}", (int)(match.Value[0]));
                 }

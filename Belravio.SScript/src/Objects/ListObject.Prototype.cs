@@ -247,6 +247,8 @@ namespace Belravio.SScript.Objects
 			var list = @this as ListObject;
 			if (list == null)
 				return ErrorObject.ThrowNew(context.BaseContext.TypeErrorPrototype);
+			if (list.IsReadOnly)
+				return ErrorObject.ThrowNew(context.BaseContext.ReadOnlyErrorPrototype, rp.ListErrReadOnly);
 			
 			if (args == null || args.Length < 1)
 				return ErrorObject.ThrowNew(context.BaseContext.NumberOfArgumentsErrorPrototype);
@@ -296,6 +298,8 @@ namespace Belravio.SScript.Objects
 			var list = @this as ListObject;
 			if (list == null)
 				return ErrorObject.ThrowNew(context.BaseContext.TypeErrorPrototype);
+			if (list.IsReadOnly)
+				return ErrorObject.ThrowNew(context.BaseContext.ReadOnlyErrorPrototype, rp.ListErrReadOnly);
 			
 			try {
 				// A null args throws ArgumentNullException inside InsertRange. It is not caught
@@ -316,6 +320,8 @@ namespace Belravio.SScript.Objects
 			var list = @this as ListObject;
 			if (list == null)
 				return ErrorObject.ThrowNew(context.BaseContext.TypeErrorPrototype);
+			if (list.IsReadOnly)
+				return ErrorObject.ThrowNew(context.BaseContext.ReadOnlyErrorPrototype, rp.ListErrReadOnly);
 			
 			try {
 				list.InsertRange(0, args);
@@ -334,6 +340,8 @@ namespace Belravio.SScript.Objects
 			var list = @this as ListObject;
 			if (list == null)
 				return ErrorObject.ThrowNew(context.BaseContext.TypeErrorPrototype);
+			if (list.IsReadOnly)
+				return ErrorObject.ThrowNew(context.BaseContext.ReadOnlyErrorPrototype, rp.ListErrReadOnly);
 			
 			// An empty list gives Void rather than null. A stored null slot is also returned as
 			// null, not as Void.
@@ -355,6 +363,8 @@ namespace Belravio.SScript.Objects
 			var list = @this as ListObject;
 			if (list == null)
 				return ErrorObject.ThrowNew(context.BaseContext.TypeErrorPrototype);
+			if (list.IsReadOnly)
+				return ErrorObject.ThrowNew(context.BaseContext.ReadOnlyErrorPrototype, rp.ListErrReadOnly);
 			
 			if (list.Count == 0)
 				return new Result(ResultType.Normal, VoidObject.Void);
@@ -373,6 +383,8 @@ namespace Belravio.SScript.Objects
 			var list = @this as ListObject;
 			if (list == null)
 				return ErrorObject.ThrowNew(context.BaseContext.TypeErrorPrototype);
+			if (list.IsReadOnly)
+				return ErrorObject.ThrowNew(context.BaseContext.ReadOnlyErrorPrototype, rp.ListErrReadOnly);
 			
 			list.Reverse();
 			return new Result(ResultType.Normal, list);

@@ -284,9 +284,11 @@ namespace Belravio.SScript.Objects
 			if (this.IsReadOnly)
 				throw new NotSupportedException(rp.ListErrReadOnly);
 			
-			// At or past the stored end, nothing needs shifting, so the indexer writes the item
-			// and grows Count.
+			// At or past the stored end only null slots follow, so nothing needs shifting. Below
+			// Count the list grows by one; the indexer writes the item and grows Count past it.
 			if (this.array.Count <= index) {
+				if (index < this.Count)
+					this.Count = checked(this.Count + 1);
 				this[index] = item;
 			} else {
 				// Count is raised before the insert, so an overflow throws before the backing list
@@ -443,9 +445,9 @@ namespace Belravio.SScript.Objects
 					if (i >= 0)
 						return i;
 				}
-				// Slots past the stored end are null. The first of them, at array.Count, matches a
-				// null item. The result can be at or past the end of the requested range.
-				return item == null ? this.array.Count : -1;
+				// Slots past the stored end are null. The first of them at or after startIndex
+				// matches a null item. The result can be at or past the end of the requested range.
+				return item == null ? System.Math.Max(startIndex, this.array.Count) : -1;
 			}
 		}
 
@@ -503,11 +505,12 @@ namespace Belravio.SScript.Objects
 		///  the range to reverse.</param>
 		/// <param name="count">The number of elements in the range to reverse.</param>
 		public void Reverse(int index, int count) {
-			// Unlike the other members, this does not check IsReadOnly.
 			if (index < 0)
 				throw new ArgumentOutOfRangeException("index");
 			if (count < 0)
 				throw new ArgumentOutOfRangeException(MemberNameCount);
+			if (this.IsReadOnly)
+				throw new NotSupportedException(rp.ListErrReadOnly);
 			// Virtual null slots are filled in so that List.Reverse can move them. Reversing 0..5
 			// when only 2 entries are stored turns the 3 trailing nulls into stored leading ones.
 			var last = index + count;
